@@ -1,0 +1,4 @@
+public class AppVersion
+{
+    public const string Version = "1.42";
+}

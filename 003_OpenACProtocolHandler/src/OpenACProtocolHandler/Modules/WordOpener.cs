@@ -1,0 +1,6 @@
+namespace OpenACProtocolHandler.Modules
+{
+	public class WordOpener
+	{
+	}
+}
