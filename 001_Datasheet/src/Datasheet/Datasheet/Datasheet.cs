@@ -460,7 +460,7 @@ namespace Datasheet
       else
         try
         {
-          result += waarde;
+          result += (dynamic)waarde;
           Schrijf(rijnummer, kolomnaam, result, attr: attr);
         }
         catch

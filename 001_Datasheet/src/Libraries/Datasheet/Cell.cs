@@ -5,7 +5,7 @@ namespace Datasheet;
 
 public class Cell
 {
-    public object Waarde { get; set; } = "";
+    public dynamic Waarde { get; set; } = "";
     public CellAttr Attr { get; set; }=new();
 
     public static string FormatToString(CellFormat format)

@@ -2,6 +2,7 @@ using Datasheet;
 using Datasheet.Readers;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
+using Cell = DocumentFormat.OpenXml.Spreadsheet.Cell;
 
 namespace Office.Excel.DatasheetReader
 {
@@ -25,6 +26,10 @@ namespace Office.Excel.DatasheetReader
 				{
 					returnValue = stringTablePart.SharedStringTable.ElementAt(int.Parse(theCell.InnerText)).InnerText;
 				}
+			}
+			else
+			{
+				returnValue = theCell.CellValue?.Text ?? "";
 			}
 
 			return returnValue;

@@ -1,5 +1,4 @@
 using Datasheet;
-using Datasheet.ExtensionMethods;
 using OfficeOpenXml;
 using OfficeOpenXml.Drawing.Chart;
 using OfficeOpenXml.Style;
@@ -103,19 +102,19 @@ public class ExcelDatasheetWriter : IDatasheetWriter
                     workSheet.Cells[thisRow, thisCol].Style.Font.Italic = cell.Attr.Italic;
                     switch (cell.Attr.Format)
                     {
-                        case CellFormat.Numeriek:
+                        case CellFormat.cfInteger:
                             workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "0";
                             break;
-                        case CellFormat.Percentage:
+                        case CellFormat.cfPercent:
                             workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "0." + string.Join("", Enumerable.Repeat("0", cell.Attr.Decimals)) + "%";
                             break;
-                        case CellFormat.Getal:
+                        case CellFormat.cfDecimal:
                             workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "#,##0." + string.Join("", Enumerable.Repeat("0", cell.Attr.Decimals));
                             break;
-                        case CellFormat.Munt:
+                        case CellFormat.cfCurrency:
                             workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "€#,##0.00";
                             break;
-                        case CellFormat.Datum:
+                        case CellFormat.cfDate:
                             workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "dd-MM-yyyy";
                             break;
                     }

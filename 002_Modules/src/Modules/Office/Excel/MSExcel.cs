@@ -6,7 +6,6 @@ using System.Text.Json;
 using OfficeOpenXml;
 using System.Reflection.Metadata.Ecma335;
 using static OfficeOpenXml.ExcelErrorValue;
-using OfficeOpenXml.Core.CellStore;
 using OfficeOpenXml.Utils;
 using DocumentFormat.OpenXml.Bibliography;
 
