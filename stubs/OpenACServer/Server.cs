@@ -1,0 +1,62 @@
+// Stand-in of the OpenAC server, for the protocol handler to talk to on this machine.
+// Start: dotnet run --project stubs/OpenACServer -- <port> <folder>; it listens on http://127.0.0.1:<port>/ only.
+// GET /path answers with the file <folder>/path (404 where there is none); POST /path prints
+// "POST /path <body>" on standard output, stores the body as <folder>/path and answers 200.
+using System.Net;
+
+namespace OpenACServer
+{
+    public class Server
+    {
+        public static void Main(string[] args)
+        {
+            var listener = Start(int.Parse(args[0]), args[1]);
+            Console.WriteLine($"OpenAC server stand-in: {listener.Prefixes.Single()} ({Path.GetFullPath(args[1])})");
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        public static HttpListener Start(int port, string folder)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    try
+                    {
+                        Handle(listener.GetContext(), folder);
+                    }
+                    catch (Exception)
+                    {
+                        // een verbroken verbinding, of de server stopt
+                    }
+                }
+            });
+            return listener;
+        }
+
+        private static void Handle(HttpListenerContext context, string folder)
+        {
+            var path = context.Request.Url.AbsolutePath;
+            var file = Path.Combine(folder, Uri.UnescapeDataString(path).TrimStart('/'));
+            if (context.Request.HttpMethod == "POST")
+            {
+                var body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                Console.WriteLine($"POST {path} {body}");
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, body);
+            }
+            else if (File.Exists(file))
+            {
+                context.Response.OutputStream.Write(File.ReadAllBytes(file));
+            }
+            else
+            {
+                context.Response.StatusCode = 404;
+            }
+            context.Response.Close();
+        }
+    }
+}
