@@ -1,7 +1,8 @@
 // Stand-in of the OpenAC server, for the protocol handler to talk to on this machine.
 // Start: dotnet run --project stubs/OpenACServer -- <port> <folder>; it listens on http://127.0.0.1:<port>/ only.
 // GET /path answers with the file <folder>/path (404 where there is none); POST /path prints
-// "POST /path <body>" on standard output, stores the body as <folder>/path and answers 200.
+// "POST /path <body>" on standard output, stores the body as <folder>/path and answers 200
+// (500 where it cannot be stored).
 using System.Net;
 
 namespace OpenACServer
@@ -41,20 +42,28 @@ namespace OpenACServer
         {
             var path = context.Request.Url.AbsolutePath;
             var file = Path.Combine(folder, Uri.UnescapeDataString(path).TrimStart('/'));
-            if (context.Request.HttpMethod == "POST")
+            try
             {
-                var body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                Console.WriteLine($"POST {path} {body}");
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllText(file, body);
+                if (context.Request.HttpMethod == "POST")
+                {
+                    var body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    Console.WriteLine($"POST {path} {body}");
+                    Directory.CreateDirectory(Path.GetDirectoryName(file));
+                    File.WriteAllText(file, body);
+                }
+                else if (File.Exists(file))
+                {
+                    context.Response.OutputStream.Write(File.ReadAllBytes(file));
+                }
+                else
+                {
+                    context.Response.StatusCode = 404;
+                }
             }
-            else if (File.Exists(file))
+            catch (Exception)
             {
-                context.Response.OutputStream.Write(File.ReadAllBytes(file));
-            }
-            else
-            {
-                context.Response.StatusCode = 404;
+                // wat niet kan worden opgeslagen
+                context.Response.StatusCode = 500;
             }
             context.Response.Close();
         }
