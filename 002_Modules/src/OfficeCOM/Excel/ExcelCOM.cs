@@ -11,16 +11,16 @@ namespace OfficeCOM.Excel
     {
         public Result Open(string filename)
         {
-            return Voer(excel =>
+            return Automatisering.Voer(new Application(), excel =>
             {
                 excel.Visible = true;
                 excel.Workbooks.Open(filename);
-            }, false);
+            });
         }
 
         public Result Print(string filename, string printer)
         {
-            return Voer(excel =>
+            return Automatisering.Voer(new Application(), excel =>
             {
                 if (!string.IsNullOrEmpty(printer))
                 {
@@ -29,40 +29,17 @@ namespace OfficeCOM.Excel
                 var workbook = excel.Workbooks.Open(filename);
                 workbook.PrintOut();
                 workbook.Close(false);
-            }, true);
+            }, excel => excel.Quit());
         }
 
         public Result ExportToPdf(string source, string destination)
         {
-            return Voer(excel =>
+            return Automatisering.Voer(new Application(), excel =>
             {
                 var workbook = excel.Workbooks.Open(source);
                 workbook.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, destination);
                 workbook.Close(false);
-            }, true);
-        }
-
-        private static Result Voer(Action<Application> actie, bool afsluiten)
-        {
-            var result = new Result();
-            var excel = new Application();
-            try
-            {
-                actie(excel);
-            }
-            catch (Exception ex)
-            {
-                result.Code = ResultCode.Error;
-                result.Message = ex.Message;
-            }
-            finally
-            {
-                if (afsluiten)
-                {
-                    excel.Quit();
-                }
-            }
-            return result;
+            }, excel => excel.Quit());
         }
     }
 }

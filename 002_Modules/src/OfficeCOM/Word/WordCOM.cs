@@ -11,16 +11,16 @@ namespace OfficeCOM.Word
     {
         public Result Open(string filename)
         {
-            return Voer(word =>
+            return Automatisering.Voer(new Application(), word =>
             {
                 word.Visible = true;
                 word.Documents.Open(filename);
-            }, false);
+            });
         }
 
         public Result Print(string filename, string printer)
         {
-            return Voer(word =>
+            return Automatisering.Voer(new Application(), word =>
             {
                 if (!string.IsNullOrEmpty(printer))
                 {
@@ -29,40 +29,17 @@ namespace OfficeCOM.Word
                 var document = word.Documents.Open(filename);
                 document.PrintOut();
                 document.Close(false);
-            }, true);
+            }, word => word.Quit());
         }
 
         public Result ExportToPdf(string source, string destination)
         {
-            return Voer(word =>
+            return Automatisering.Voer(new Application(), word =>
             {
                 var document = word.Documents.Open(source);
                 document.ExportAsFixedFormat(destination, WdExportFormat.wdExportFormatPDF);
                 document.Close(false);
-            }, true);
-        }
-
-        private static Result Voer(Action<Application> actie, bool afsluiten)
-        {
-            var result = new Result();
-            var word = new Application();
-            try
-            {
-                actie(word);
-            }
-            catch (Exception ex)
-            {
-                result.Code = ResultCode.Error;
-                result.Message = ex.Message;
-            }
-            finally
-            {
-                if (afsluiten)
-                {
-                    word.Quit();
-                }
-            }
-            return result;
+            }, word => word.Quit());
         }
     }
 }
