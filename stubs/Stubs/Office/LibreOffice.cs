@@ -58,7 +58,6 @@ namespace Stubs.Office
 
     internal static class LibreOffice
     {
-
         /// <summary>Toont het bestand: start soffice en wacht niet</summary>
         public static void Open(string file)
         {
