@@ -61,4 +61,18 @@ public class DatasheetTests
         Assert.Equal("4", dicts[1]["b"]);
         Assert.Equal("1", dicts[0]["A2"]);
     }
+
+    [Fact]
+    public void ToDictListMetEenRijZonderLaatsteCellen()
+    {
+        var sheet = new Datasheet.Datasheet("bezoeken");
+        sheet.Schrijf(0, "Patiënt", "Jan");
+        sheet.Schrijf(0, "Bezoeken", 2);
+        sheet.Schrijf(0, "Datum", "11-12-2026");
+        sheet.Schrijf("totaal", "Bezoeken", 2);
+
+        var dicts = sheet.ToDictList();
+        Assert.Equal("11-12-2026", dicts[0]["Datum"]);
+        Assert.Equal(new[] { "", "2", "" }, new[] { dicts[1]["Patiënt"], dicts[1]["Bezoeken"], dicts[1]["Datum"] });
+    }
 }

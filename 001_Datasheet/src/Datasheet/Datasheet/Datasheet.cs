@@ -760,7 +760,7 @@ namespace Datasheet
     {
       List<Dictionary<string, string>> result = new List<Dictionary<string, string>>();
 
-      foreach (List<Cell> Rij in this.Cellen)
+      foreach (List<Cell> Rij in this.GetCellen(false))
       {
         Dictionary<string, string> dict = new Dictionary<string, string>();
         for (int i = 0; i < this.Kolommen.Count; i++)
