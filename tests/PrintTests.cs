@@ -79,6 +79,16 @@ public class PrintTests
             Assert.StartsWith("%PDF", File.ReadAllText(Path.ChangeExtension(bestand, ".pdf")));
         }
 
+        // op de server (WebDAV): Word vraagt de PDF op het pad met het token, Excel op het pad zonder; hij komt er met een PUT
+        foreach (var (bestand, pad) in new[] { (docx, $"{Handler.Token}/dav/brief.docx"), (xlsx, "dav/lijst.xlsx") })
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Handler.Pad(pad)));
+            File.Copy(bestand, Handler.Pad(pad), true);
+            Handler.Start(new { Commando = "pdf_export", DataUrl = $"{Handler.Url}/dav/{Path.GetFileName(bestand)}" });
+            Assert.Equal(ResultCode.OK, Handler.Resultaat().Code);
+            Assert.StartsWith("%PDF", File.ReadAllText(Handler.Pad(Path.ChangeExtension(pad, ".pdf"))));
+        }
+
         Handler.Start(new { Commando = "pdf_export", DataUrl = Path.ChangeExtension(docx, ".pdf") });
         Assert.Equal((ResultCode.Error, "Geen PDF-exporter voor extensie 'pdf'"), (Handler.Resultaat().Code, Handler.Resultaat().Message));
     }

@@ -2,8 +2,10 @@
 // Start: dotnet run --project stubs/OpenACServer -- <port> <folder>; it listens on http://127.0.0.1:<port>/ only.
 // GET /path answers with the file <folder>/path (404 where there is none); POST /path prints
 // "POST /path <body>" on standard output, stores the body as <folder>/path and answers 200
-// (500 where it cannot be stored).
+// (500 where it cannot be stored); PUT /path stores its body as bytes (a PDF) the same way, printing
+// "PUT /path (<n> bytes)".
 using System.Net;
+using System.Text;
 
 namespace OpenACServer
 {
@@ -44,12 +46,14 @@ namespace OpenACServer
             var file = Path.Combine(folder, Uri.UnescapeDataString(path).TrimStart('/'));
             try
             {
-                if (context.Request.HttpMethod == "POST")
+                if (context.Request.HttpMethod is "POST" or "PUT")
                 {
-                    var body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    Console.WriteLine($"POST {path} {body}");
+                    var body = new MemoryStream();
+                    context.Request.InputStream.CopyTo(body);
+                    var tekst = context.Request.HttpMethod == "POST" ? Encoding.UTF8.GetString(body.ToArray()) : $"({body.Length} bytes)";
+                    Console.WriteLine($"{context.Request.HttpMethod} {path} {tekst}");
                     Directory.CreateDirectory(Path.GetDirectoryName(file));
-                    File.WriteAllText(file, body);
+                    File.WriteAllBytes(file, body.ToArray());
                 }
                 else if (File.Exists(file))
                 {

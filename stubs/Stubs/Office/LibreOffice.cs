@@ -76,13 +76,25 @@ namespace Stubs.Office
             return pdf;
         }
 
+        /// <summary>Maakt een PDF van het bestand in een tijdelijke map, doet er de actie mee en ruimt de map op</summary>
+        private static void MetPdf(string file, Action<string> actie)
+        {
+            var map = Directory.CreateTempSubdirectory("openac-pdf-").FullName;
+            try
+            {
+                actie(NaarPdf(file, map));
+            }
+            finally
+            {
+                Directory.Delete(map, true);
+            }
+        }
+
         /// <summary>Print het bestand als PDF met CUPS; zonder printer op de standaardprinter</summary>
         public static void Print(string file, string printer)
         {
-            var map = Directory.CreateTempSubdirectory("openac-print-").FullName;
-            try
+            MetPdf(file, pdf =>
             {
-                var pdf = NaarPdf(file, map);
                 if (string.IsNullOrEmpty(printer))
                 {
                     Start("lp", pdf);
@@ -91,15 +103,22 @@ namespace Stubs.Office
                 {
                     Start("lp", "-d", printer, pdf);
                 }
-            }
-            finally
-            {
-                Directory.Delete(map, true);
-            }
+            });
         }
 
+        /// <summary>Zet de PDF van het bestand op de bestemming; een http(s)-URL krijgt hem met een PUT, zoals Word over WebDAV</summary>
         public static void Export(string file, string destination)
         {
+            if (destination.StartsWith("http://") || destination.StartsWith("https://"))
+            {
+                MetPdf(file, pdf =>
+                {
+                    using var client = new HttpClient();
+                    var put = new HttpRequestMessage(HttpMethod.Put, destination) { Content = new ByteArrayContent(File.ReadAllBytes(pdf)) };
+                    client.Send(put).EnsureSuccessStatusCode();
+                });
+                return;
+            }
             var pdf = NaarPdf(file, Path.GetDirectoryName(Path.GetFullPath(destination)));
             if (Path.GetFullPath(pdf) != Path.GetFullPath(destination))
             {
