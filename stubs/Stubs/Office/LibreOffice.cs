@@ -61,7 +61,7 @@ namespace Stubs.Office
         /// <summary>Toont het bestand: start soffice en wacht niet</summary>
         public static void Open(string file)
         {
-            Process.Start("soffice", new[] { "--nologo", file });
+            Process.Start("soffice", new[] { "--nologo", "--norestore", file });
         }
 
         /// <summary>Maakt een PDF van het bestand in de map en geeft het pad ervan</summary>
