@@ -70,9 +70,11 @@ public class DatasheetTests
         sheet.Schrijf(0, "Bezoeken", 2);
         sheet.Schrijf(0, "Datum", "11-12-2026");
         sheet.Schrijf("totaal", "Bezoeken", 2);
+        sheet.MaakKolom("Opmerking");
 
         var dicts = sheet.ToDictList();
         Assert.Equal("11-12-2026", dicts[0]["Datum"]);
+        Assert.Equal("", dicts[0]["Opmerking"]);
         Assert.Equal(new[] { "", "2", "" }, new[] { dicts[1]["Patiënt"], dicts[1]["Bezoeken"], dicts[1]["Datum"] });
     }
 }

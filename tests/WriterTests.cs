@@ -27,7 +27,8 @@ public class WriterTests
         var sheet = Voorbeeld();
         sheet.SetHeader("arts", "Dr. A & B");
         var html = Schrijf(new HtmlDatasheetWriter(), sheet);
-        Assert.Contains("<el-tab-pane label='Meting &lt;1&gt;'>", html);
+        Assert.Contains("<el-tab-pane label='Meting &lt;1&gt;'>\n<table>", html);
+        Assert.Contains("</table>\n</el-tab-pane>", html);
         Assert.Contains("<strong>Dr. A &amp; B</strong>", html);
         Assert.Contains("<td><strong>waarde</strong></td>", html);
         Assert.Contains("Jan, &quot;de&quot; man</td>", html);

@@ -766,7 +766,7 @@ namespace Datasheet
         for (int i = 0; i < this.Kolommen.Count; i++)
         {
           Kolom kolom = this.Kolommen[i];
-          dict[kolom.Naam] = Rij[i].Waarde.ToString();
+          dict[kolom.Naam] = i < Rij.Count ? $"{Rij[i].Waarde}" : "";
         }
 
         result.Add(dict);

@@ -27,10 +27,11 @@ namespace Datasheet
             foreach (var sheet in sheets)
             {
                 w.WriteLine($"<el-tab-pane label='" + WebUtility.HtmlEncode($"{sheet.Naam}") + "'>");
+                w.WriteLine("<table>");
                 //Headers tonen
                 if(sheet.HeaderKeys.Count > 0)
                 {
-                    int aantal = sheet.Kolommen.Count - 2;
+                    int aantal = Math.Max(1, sheet.Kolommen.Count - 1 + (sheet.YAsAfbeelden ? 1 : 0));
                     foreach(var key in sheet.HeaderKeys)
                     {
                         w.WriteLine("<tr>");
@@ -66,6 +67,7 @@ namespace Datasheet
                     w.WriteLine("</tr>");
                     row++;
                 }
+                w.WriteLine("</table>");
                 w.WriteLine("</el-tab-pane>");
             }
             w.WriteLine("</el-tabs>");

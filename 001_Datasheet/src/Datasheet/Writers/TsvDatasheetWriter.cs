@@ -17,6 +17,11 @@ namespace Datasheet
             Write(new List<Datasheet> { sheet }, stream);
         }
 
+        private static string Veld(object waarde)
+        {
+            return $"{waarde}".Replace('\t', ' ').Replace('\r', ' ').Replace('\n', ' ');
+        }
+
         public void Write(IEnumerable<Datasheet> sheets, Stream stream)
         {
             if(sheets.Count() > 1)
@@ -26,7 +31,7 @@ namespace Datasheet
             foreach (var sheet in sheets)
             {
                 //Headers
-                string h = string.Join("\t", sheet.Kolommen.Select(kolom => kolom.Naam));
+                string h = string.Join("\t", sheet.Kolommen.Select(kolom => Veld(kolom.Naam)));
                 stream.Write(Encoding.UTF8.GetBytes(h));
                 stream.Write(Encoding.ASCII.GetBytes("\r\n"));
                 //Rijen
@@ -38,7 +43,7 @@ namespace Datasheet
                     foreach (var kolom in sheet.Kolommen)
                     {
                         Cell cell = sheet.Get(row, col, "");
-                        namen.Add(cell.Waarde.ToString());
+                        namen.Add(Veld(cell.Waarde));
                         col++;
                     }
                     stream.Write(Encoding.UTF8.GetBytes(string.Join("\t", namen)));
