@@ -62,6 +62,7 @@ public class ExcelTests
             ws.Cells[1, 1].Value = "<<Naam>>";
             ws.Cells[2, 1].Value = "<<onbekend>>";
             ws.Cells[3, 1].Value = "gewoon";
+            package.Workbook.Worksheets.AddChart("grafiek", eChartType.Pie);
             package.Save();
         }
         using (var doc = SpreadsheetDocument.Open(stream, true))

@@ -27,6 +27,8 @@ public class PdfExportTests
 
         Assert.Equal(ResultCode.OK, result.Code);
         Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(map, "brief.pdf")));
+        Assert.Equal(ResultCode.OK, new LibreOfficeExporter("soffice").ExportToPdf(bron, Path.Combine(map, "uit.pdf")).Code);
+        Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(map, "uit.pdf")));
         Assert.Equal(ResultCode.Error, new LibreOfficeExporter("bestaat-niet").ExportToPdf(bron, Path.Combine(map, "x.pdf")).Code);
     }
 }

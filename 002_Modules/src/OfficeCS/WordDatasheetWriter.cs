@@ -129,16 +129,16 @@ namespace Datasheet
                 var part = _main.AddImagePart(ImagePartType.Jpeg);
                 part.FeedData(ms);
 
-                tc.RemoveAllChildren();
+                tc.RemoveAllChildren<Paragraph>();
 
                 int widthInPx;
                 if (Int32.TryParse(width, out widthInPx))
                 {
-                    AddImageToCell(tc, _main.GetIdOfPart(part), widthInPx);
+                    AddImageToCell(tc, _main.GetIdOfPart(part), (uint)_main.ImageParts.Count(), widthInPx);
                 }
                 else
                 {
-                    AddImageToCell(tc, _main.GetIdOfPart(part));
+                    AddImageToCell(tc, _main.GetIdOfPart(part), (uint)_main.ImageParts.Count());
                 }
 
             }
@@ -247,8 +247,8 @@ namespace Datasheet
 
 
                         title.ParagraphProperties.PageBreakBefore = new PageBreakBefore();
-                        body.Append(new OpenXmlElement[] { title });
                     }
+                    body.Append(new OpenXmlElement[] { title });
                     Table? tbl = CreateTable();
 
                     int rnr = 0;
@@ -305,7 +305,7 @@ namespace Datasheet
                 _main.Document.Save();
             }
         }
-        private static void AddImageToCell(TableCell cell, string relationshipId, int widthInPx = 0, int heightInPx = 0)
+        private static void AddImageToCell(TableCell cell, string relationshipId, uint id, int widthInPx = 0, int heightInPx = 0)
         {
 
             long imageWidthEMU = 990000L;
@@ -350,7 +350,7 @@ namespace Datasheet
                                 },
                                 new DW.DocProperties()
                                 {
-                                    Id = (UInt32Value)1U,
+                                    Id = (UInt32Value)id,
                                     Name = "Picture 1"
                                 },
                                 new DW.NonVisualGraphicFrameDrawingProperties(

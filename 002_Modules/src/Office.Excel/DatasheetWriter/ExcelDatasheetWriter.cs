@@ -18,7 +18,7 @@ public class ExcelDatasheetWriter : IDatasheetWriter
 
     public void Write(IEnumerable<Datasheet.Datasheet> sheets, Stream stream)
     {
-		var excelPackage = new ExcelPackage(stream);
+		using var excelPackage = new ExcelPackage(stream);
 
         foreach (Datasheet.Datasheet datasheet in sheets)
         {
@@ -62,26 +62,14 @@ public class ExcelDatasheetWriter : IDatasheetWriter
 
             if (datasheet.YAsAfbeelden)
             {
-                workSheet.Column(1).AutoFit();
                 for (int i = 0; i < datasheet.Rijen.Count; i++)
                 {
                     var rij = datasheet.Rijen[i];
                     workSheet.Cells[rowStart + i, colStart].Value = rij.Naam;
                     workSheet.Cells[rowStart + i, colStart].Style.Font.Bold = true;
                 }
+                workSheet.Column(1).AutoFit();
                 colStart++;
-            }
-
-            for (int i = 0; i < datasheet.Kolommen.Count; i++)
-            {
-                var kolom = datasheet.Kolommen[i];
-                if (kolom.Breedte <= 1)
-                {
-                    workSheet.Column(i+colStart).AutoFit();
-                } else
-                {
-                    workSheet.Column(i+colStart).Width = kolom.Breedte;
-                }
             }
 
 			workSheet.View.FreezePanes(rowStart, colStart);
@@ -106,10 +94,10 @@ public class ExcelDatasheetWriter : IDatasheetWriter
                             workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "0";
                             break;
                         case CellFormat.cfPercent:
-                            workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "0." + string.Join("", Enumerable.Repeat("0", cell.Attr.Decimals)) + "%";
+                            workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "0" + (cell.Attr.Decimals > 0 ? "." : "") + string.Join("", Enumerable.Repeat("0", cell.Attr.Decimals)) + "%";
                             break;
                         case CellFormat.cfDecimal:
-                            workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "#,##0." + string.Join("", Enumerable.Repeat("0", cell.Attr.Decimals));
+                            workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "#,##0" + (cell.Attr.Decimals > 0 ? "." : "") + string.Join("", Enumerable.Repeat("0", cell.Attr.Decimals));
                             break;
                         case CellFormat.cfCurrency:
                             workSheet.Cells[thisRow, thisCol].Style.Numberformat.Format = "€#,##0.00";
@@ -138,6 +126,18 @@ public class ExcelDatasheetWriter : IDatasheetWriter
                     colPos++;
                 }
                 rowOffset++;
+            }
+
+            for (int i = 0; i < datasheet.Kolommen.Count; i++)
+            {
+                var kolom = datasheet.Kolommen[i];
+                if (kolom.Breedte <= 1)
+                {
+                    workSheet.Column(i+colStart).AutoFit();
+                } else
+                {
+                    workSheet.Column(i+colStart).Width = kolom.Breedte;
+                }
             }
 
             int topCharts = datasheet.Headers.Count + 2;
@@ -169,7 +169,11 @@ public class ExcelDatasheetWriter : IDatasheetWriter
 					uitX.Add(ExcelCellBase.GetAddress(serie.XRange.FromRow + topCharts, serie.XRange.FromCol + colOffsetCharts, serie.XRange.ToRow + topCharts, serie.XRange.ToCol + colOffsetCharts));
 				}
 
-                if (uitY.Count == 0 || uitX.Count == 0) continue;
+                if (uitY.Count == 0 || uitX.Count == 0)
+                {
+                    workSheet.Drawings.Remove(xlChart);
+                    continue;
+                }
 
                 var rangeY = string.Join(',', uitY);
                 var rangeX = string.Join(',', uitX);

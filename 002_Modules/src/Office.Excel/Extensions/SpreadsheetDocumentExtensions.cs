@@ -17,7 +17,10 @@ public static class SpreadsheetDocumentExtensions
 
 		foreach (Sheet sheet in sheets)
 		{
-			WorksheetPart worksheetPart = (WorksheetPart)doc.WorkbookPart.GetPartById(sheet.Id);
+			if (doc.WorkbookPart.GetPartById(sheet.Id) is not WorksheetPart worksheetPart)
+			{
+				continue;
+			}
 			Worksheet worksheet = worksheetPart.Worksheet;
 			IEnumerable<Row> rows = worksheet.GetFirstChild<SheetData>().Elements<Row>();
 

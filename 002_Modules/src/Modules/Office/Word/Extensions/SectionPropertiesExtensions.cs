@@ -8,12 +8,18 @@ namespace Office.Word.Extensions
 
         public static SectionProperties AddPageNumberType(this SectionProperties sp, int start = 1)
         {
-            var pgNumType = new PageNumberType() { Start = start };
+            var pgNumType = sp.Elements<PageNumberType>().FirstOrDefault();
+            if (pgNumType != null)
+            {
+                pgNumType.Start = start;
+                return sp;
+            }
+            pgNumType = new PageNumberType() { Start = start };
 
             var paperSource = sp.Elements<PaperSource>().FirstOrDefault();
             if (paperSource == null)
             {
-                sp.AppendChild(pgNumType);
+                sp.AddChild(pgNumType);
             }
             else
             {

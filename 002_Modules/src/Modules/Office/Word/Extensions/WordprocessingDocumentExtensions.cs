@@ -54,7 +54,7 @@ namespace Office.Word.Extensions
                 var fcs = fieldCodes.WhereNameIs(v.Key);
                 if (fcs != null)
                 {
-                    fcs.ReplaceWithText((string)v.Value);
+                    fcs.ReplaceWithText(v.Value?.ToString());
                 }
             }
         }
@@ -113,6 +113,7 @@ namespace Office.Word.Extensions
                 var lastParagraph = body.Elements<Paragraph>().LastOrDefault();
                 if (lastParagraph != null)
                 {
+                    lastParagraph.ParagraphProperties ??= new ParagraphProperties();
                     foreach (var paragraphProps in lastParagraph.Elements<ParagraphProperties>())
                     {
                         paragraphProps.AppendChild(sp);
@@ -130,16 +131,7 @@ namespace Office.Word.Extensions
             if (sectType == null)
             {
                 sectType = new SectionType();
-
-                var headerRef = sp.Elements<HeaderReference>().FirstOrDefault();
-                if (headerRef == null)
-                {
-                    sp.AppendChild(sectType);
-                }
-                else
-                {
-                    sp.InsertAfter(sectType, headerRef);
-                }
+                sp.AddChild(sectType);
             }
             sectType.Val = SectionMarkValues.NextPage;
             doc.MainDocumentPart.Document.Body.AppendChild(sp);
@@ -209,6 +201,12 @@ namespace Office.Word.Extensions
                 var newFooterPart = dstPart.AddNewPart<FooterPart>();
                 newFooterPart.Footer = (Footer)srcFooterParts.Footer.CloneNode(true);
 
+                foreach (var srcImagePart in srcFooterParts.ImageParts)
+                {
+                    var next_id = srcFooterParts.GetIdOfPart(srcImagePart);
+                    newFooterPart.AddPart(srcImagePart, next_id);
+                }
+
                 var src_id = srcPart.GetIdOfPart(srcFooterParts);
                 var dst_id = dstPart.GetIdOfPart(newFooterPart);
 
@@ -224,6 +222,7 @@ namespace Office.Word.Extensions
                 var lastParagraph = paragraphs.LastOrDefault();
                 if (lastParagraph != null)
                 {
+                    lastParagraph.ParagraphProperties ??= new ParagraphProperties();
                     foreach (var paragraphProps in lastParagraph.Elements<ParagraphProperties>())
                     {
                         paragraphProps.AppendChild(clonedSectPr);

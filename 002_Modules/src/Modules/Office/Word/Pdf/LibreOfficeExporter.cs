@@ -35,13 +35,19 @@ namespace Office.PdfExport.LibreOffice
             psi.WorkingDirectory = Path.GetDirectoryName(destination);
             try
             {
-                var proc = new Process { StartInfo = psi };
+                using var proc = new Process { StartInfo = psi };
                 proc.Start();
                 proc.WaitForExit();
                 if (proc.ExitCode != 0)
                 {
                     result.Code = ResultCode.Error;
                     result.Message = $"{_libreOfficePath} exit code: {proc.ExitCode}";
+                }
+                else
+                {
+                    // LibreOffice schrijft <naam van de bron>.pdf in de werkmap
+                    var pdf = Path.Combine(psi.WorkingDirectory, Path.GetFileNameWithoutExtension(source) + ".pdf");
+                    if (Path.GetFullPath(pdf) != Path.GetFullPath(destination)) File.Move(pdf, destination, true);
                 }
             }
             catch (Exception ex)
