@@ -72,11 +72,17 @@ public class PrintTests
     public void PdfExportVanWordEnExcel()
     {
         var (docx, xlsx) = Bestanden();
-        foreach (var bestand in new[] { docx, xlsx })
+        // ook een .doc en een .csv: de PDF komt naast het bestand, dat blijft wat het was
+        var doc = Path.Combine(Path.GetDirectoryName(docx), "memo.doc");
+        File.Copy(docx, doc);
+        var csv = Path.Combine(Path.GetDirectoryName(xlsx), "tabel.csv");
+        File.WriteAllText(csv, "naam,waarde\nJan,12\n");
+        foreach (var bestand in new[] { docx, xlsx, doc, csv })
         {
             Handler.Start(new { Commando = "pdf_export", DataUrl = bestand });
             Assert.Equal(ResultCode.OK, Handler.Resultaat().Code);
             Assert.StartsWith("%PDF", File.ReadAllText(Path.ChangeExtension(bestand, ".pdf")));
+            Assert.False(File.ReadAllText(bestand).StartsWith("%PDF"));
         }
 
         // op de server (WebDAV): Word vraagt de PDF op het pad met het token, Excel op het pad zonder; hij komt er met een PUT

@@ -40,6 +40,7 @@ namespace OpenACProtocolHandler
             {
                 debug = true;
                 levels.Add(LogLevel.Debug);
+                logger = new WindowsLogger(levels);
             }
 
             if (debug)

@@ -29,9 +29,9 @@ namespace OpenACProtocolHandler.Starters
                 if (useWebdav)
                 {
                     var uri = new Uri(filename.Replace("\\", "/"));
-                    var ssl = uri.Scheme == "https" ? "SSL" : "";
+                    var ssl = uri.Scheme == "https" ? "@SSL" : "";
                     var path = Uri.UnescapeDataString(uri.AbsolutePath).Replace("/", "\\").TrimStart('\\');
-                    filename = $"\\\\{uri.Host}@{ssl}@{uri.Port}\\DavWWWRoot\\{path}";
+                    filename = $"\\\\{uri.Host}{ssl}@{uri.Port}\\DavWWWRoot\\{path}";
                 }
                 else
                 {
@@ -39,6 +39,12 @@ namespace OpenACProtocolHandler.Starters
                 }
 
                 logger.LogDebug("filename (aangepast): [" + filename + "]");
+                // wat Windows als programma uitvoert (PATHEXT) wordt niet gestart
+                var programmas = (Environment.GetEnvironmentVariable("PATHEXT") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries);
+                if (programmas.Contains(Path.GetExtension(filename), StringComparer.OrdinalIgnoreCase))
+                {
+                    throw new Exception($"'{filename}' is een programma en wordt niet geopend");
+                }
                 Process p = new();
                 p.StartInfo = new ProcessStartInfo(filename)
                 {

@@ -47,9 +47,10 @@ namespace OpenACProtocolHandler.Starters
 
             try
             {
-                Process p = new Process();
+                using Process p = new Process();
                 p.StartInfo = ps;
                 p.Start();
+                p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
                 if (p.ExitCode != 0)
                 {

@@ -15,7 +15,7 @@ namespace OpenACProtocolHandler.Modules
 		/// <param name="result">Result</param>
 		public static void SendResult(string uri, Result result)
 		{
-			HttpClient client = Client.Get(uri);
+			using HttpClient client = Client.Get(uri);
 
 			using(var request = new HttpRequestMessage(HttpMethod.Post, uri))
 			{

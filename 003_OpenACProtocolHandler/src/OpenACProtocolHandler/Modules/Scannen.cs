@@ -50,7 +50,7 @@ namespace OpenACProtocolHandler.Modules
 
 				url = url + "?username=" + args.User;
 
-				var client = Client.Get(url, false);
+				using var client = Client.Get(url, false);
 				using(var request = new HttpRequestMessage(HttpMethod.Get, url))
 				{
 					using(var response = client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).Result)
@@ -230,8 +230,8 @@ namespace OpenACProtocolHandler.Modules
 							{
 								using(pageArgs.Stream)
 								{
-									var image = new Bitmap(pageArgs.Stream);
-									var imageAsBytes = new MemoryStream();
+									using var image = new Bitmap(pageArgs.Stream);
+									using var imageAsBytes = new MemoryStream();
 									image.Save(imageAsBytes, ImageFormat.Png);
 									var bytes = imageAsBytes.ToArray();
 
@@ -266,7 +266,7 @@ namespace OpenACProtocolHandler.Modules
 				Data = Convert.ToBase64String(scandata)
 			};
 
-			HttpClient client = Client.Get(args.DataUrl);
+			using HttpClient client = Client.Get(args.DataUrl);
 
 			using(var request = new HttpRequestMessage(HttpMethod.Post, args.DataUrl))
 			{

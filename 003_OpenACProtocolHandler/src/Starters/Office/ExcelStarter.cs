@@ -12,7 +12,7 @@ namespace OpenACProtocolHandler.Starters.Office
         public Result Export(ProtocolArgument args)
         {
             ExcelCOM excel = new ExcelCOM();
-            return excel.ExportToPdf(args.DataUrl, args.DataUrl.Replace(".xlsx", ".pdf"));
+            return excel.ExportToPdf(args.DataUrl, Path.ChangeExtension(args.DataUrl.Split('?')[0], ".pdf"));
         }
 
         public Result Start(ProtocolArgument args, WindowsLogger? logger = null)

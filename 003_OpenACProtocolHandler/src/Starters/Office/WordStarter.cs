@@ -14,7 +14,7 @@ namespace OpenACProtocolHandler.Starters.Office
         {
             WordCOM word = new WordCOM();
             var inputFilePath = args.GetFilename();
-            return word.ExportToPdf(inputFilePath, inputFilePath.Replace(".docx", ".pdf"));
+            return word.ExportToPdf(inputFilePath, Path.ChangeExtension(inputFilePath.Split('?')[0], ".pdf"));
         }
 
         public Result Start(ProtocolArgument args, WindowsLogger? logger = null)

@@ -75,6 +75,7 @@ namespace OpenACProtocolHandler.PrintImplementaties.Brother
 			}
 			catch(System.Exception exc)
 			{
+				bpacDoc.Close();
 				return new Result()
 				{
 					Code = ResultCode.Error,

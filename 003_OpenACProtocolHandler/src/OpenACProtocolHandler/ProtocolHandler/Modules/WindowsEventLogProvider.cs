@@ -36,6 +36,9 @@ namespace OpenACProtocolHandler.Modules
 
 		public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
 		{
+			if(!IsEnabled(logLevel))
+				return;
+
 			EventLogEntryType logType = EventLogEntryType.Information;
 
 			switch(logLevel)
@@ -44,6 +47,7 @@ namespace OpenACProtocolHandler.Modules
 					logType = EventLogEntryType.Information;
 					break;
 				case LogLevel.Error:
+				case LogLevel.Critical:
 					logType = EventLogEntryType.Error;
 					break;
 				case LogLevel.Debug:
