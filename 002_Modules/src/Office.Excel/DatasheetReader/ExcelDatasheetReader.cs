@@ -62,11 +62,11 @@ namespace Office.Excel.DatasheetReader
 					alphabeticList.Insert(0, "");
 					var adresHeader = new Dictionary<string, string>();
 					var bLeegHeader = false;
-					foreach (var hooftAlfaBet in alphabeticList)
+					foreach (var voorletter in alphabeticList)
 					{
 						foreach (var letter in theAlphabetLetter)
 						{
-							var adres = $"{hooftAlfaBet}{letter}";
+							var adres = $"{voorletter}{letter}";
 							var adresLijn1 = adres + "1";
 							var header = GetCellValue(docmPart, worksheetPart, adresLijn1);
 							if (string.IsNullOrEmpty(header))

@@ -144,7 +144,7 @@ public class ExcelDatasheetWriter : IDatasheetWriter
             if (datasheet.XAsAfbeelden) topCharts++;
 
 			int colOffsetCharts = 1;
-            int rijModder = -100;
+            int vorigeRijStart = -100;
 
 			foreach (var chart in datasheet.Charts)
             {
@@ -153,8 +153,8 @@ public class ExcelDatasheetWriter : IDatasheetWriter
 				ExcelDoughnutChart xlChart = workSheet.Drawings.AddChart(chart.Name, eChartType.Doughnut) as ExcelDoughnutChart;
 
                 int rijStart = chart.Position.Row + topCharts;
-                if ((rijStart - rijModder) < rijBuffer) rijStart = rijModder + rijBuffer;
-                rijModder = rijStart;
+                if ((rijStart - vorigeRijStart) < rijBuffer) rijStart = vorigeRijStart + rijBuffer;
+                vorigeRijStart = rijStart;
 				xlChart.SetPosition(rijStart, chart.Position.RowOffsetPixels, chart.Position.Col, chart.Position.ColOffsetPixels);
 				xlChart.SetSize(chart.Dimensions.Width, chart.Dimensions.Height);
 
