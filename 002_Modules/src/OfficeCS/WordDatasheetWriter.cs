@@ -71,10 +71,10 @@ namespace Datasheet
                    }
                 ));
             Run r = new Run();
-            r.Append(new RunProperties[] { new RunProperties { Bold = new Bold() } });
+            r.Append(new RunProperties { Bold = new Bold() });
             r.Append(new Text(tekst));
 
-            tc1.Append(new Paragraph(new OpenXmlElement[] { r }));
+            tc1.Append(new Paragraph(r));
 
             return tc1;
         }
@@ -145,10 +145,10 @@ namespace Datasheet
             else
             {
                 MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes($" <html><head><meta charset='utf-8'></head><body><div style='{CellAttrNaarCss(cell.Attr)}'>{cell.Waarde}</div></body></html>"));
-                var mainPart = _main.AddAlternativeFormatImportPart(AlternativeFormatImportPartType.Html);
-                mainPart.FeedData(ms);
+                var htmlPart = _main.AddAlternativeFormatImportPart(AlternativeFormatImportPartType.Html);
+                htmlPart.FeedData(ms);
                 AltChunk altChunk = new AltChunk();
-                altChunk.Id = _main.GetIdOfPart(mainPart);
+                altChunk.Id = _main.GetIdOfPart(htmlPart);
                 tc.Append(altChunk);
             }
             return tc;
@@ -176,8 +176,7 @@ namespace Datasheet
                 _main = wd.MainDocumentPart;
                 DocumentSettingsPart settingsPart = _main.DocumentSettingsPart;
                 string externalFileId = "relationId1";
-                var temp = new AttachedTemplate() { Id = externalFileId };
-                settingsPart.Settings.Append(temp);
+                settingsPart.Settings.Append(new AttachedTemplate() { Id = externalFileId });
 
                 //use external URI only when you create template Microsoft Word
                 settingsPart.AddExternalRelationship
@@ -223,19 +222,19 @@ namespace Datasheet
                         foreach (string header in sheet.HeaderKeys)
                         {
                             TableRow tr = new TableRow();
-                            tr.Append(new OpenXmlElement[] { CreateLabel(header) });
+                            tr.Append(CreateLabel(header));
                             TableCell tc1 = new TableCell(
                                 new TableCellProperties(
                                     new OpenXmlElement[]
                                     {
                       new TableCellWidth{Type = TableWidthUnitValues.Dxa, Width="4800"}
                    }));
-                            tc1.Append(new OpenXmlElement[] { new Paragraph(new Run(new Text(sheet.GetHeader(header)))) });
+                            tc1.Append(new Paragraph(new Run(new Text(sheet.GetHeader(header)))));
                             tr.Append(tc1);
-                            headerTbl.Append(new OpenXmlElement[] { tr });
+                            headerTbl.Append(tr);
                         }
-                        body.Append(new OpenXmlElement[] { headerTbl });
-                        body.Append(new OpenXmlElement[] { new Paragraph() });
+                        body.Append(headerTbl);
+                        body.Append(new Paragraph());
                     }
                     Paragraph title = MSWord.Title(sheet.Naam, 1);
                     if (title.ParagraphProperties == null)
@@ -248,7 +247,7 @@ namespace Datasheet
 
                         title.ParagraphProperties.PageBreakBefore = new PageBreakBefore();
                     }
-                    body.Append(new OpenXmlElement[] { title });
+                    body.Append(title);
                     Table? tbl = CreateTable();
 
                     int rnr = 0;
@@ -257,21 +256,13 @@ namespace Datasheet
                         var firstRow = new TableRow();
                         if (sheet.YAsAfbeelden)
                         {
-                            firstRow.Append(new OpenXmlElement[]
-                            {
-                                CreateLabel(" ")
-                            });
+                            firstRow.Append(CreateLabel(" "));
                         }
                         foreach (Kolom col in sheet.Kolommen)
                         {
-
-                            firstRow.Append(new OpenXmlElement[]
-                            {
-                                CreateLabel(col.Naam)
-                            });
-
+                            firstRow.Append(CreateLabel(col.Naam));
                         }
-                        tbl.Append(new OpenXmlElement[] { firstRow });
+                        tbl.Append(firstRow);
 
                     }
 
@@ -286,14 +277,14 @@ namespace Datasheet
                             {
                                 if (sheet.YAsAfbeelden)
                                 {
-                                    row.Append(new OpenXmlElement[] { CreateLabel(rij.Naam) });
+                                    row.Append(CreateLabel(rij.Naam));
                                 }
                             }
                             Cell cell = sheet.Get(rnr, cnr, "");
-                            row.Append(new OpenXmlElement[] { CreateContent(cell, col.Breedte) });
+                            row.Append(CreateContent(cell, col.Breedte));
                             cnr++;
                         }
-                        tbl.Append(new OpenXmlElement[] { row });
+                        tbl.Append(row);
                         rnr++;
 
 
@@ -312,7 +303,7 @@ namespace Datasheet
             long imageHeightEMU = 792000L;
             if (widthInPx > 0)
             {
-                imageWidthEMU = (long)(9525 * widthInPx);
+                imageWidthEMU = 9525 * widthInPx;
 
                 if (widthInPx < 400)
                 {
@@ -327,7 +318,7 @@ namespace Datasheet
             }
             if (heightInPx > 0)
             {
-                imageHeightEMU = (long)(9525 * heightInPx);
+                imageHeightEMU = 9525 * heightInPx;
             }
 
             Drawing d = new Drawing(
@@ -350,7 +341,7 @@ namespace Datasheet
                                 },
                                 new DW.DocProperties()
                                 {
-                                    Id = (UInt32Value)id,
+                                    Id = id,
                                     Name = "Picture 1"
                                 },
                                 new DW.NonVisualGraphicFrameDrawingProperties(
@@ -372,7 +363,7 @@ namespace Datasheet
                                             {
                                                 new PIC.NonVisualDrawingProperties()
                                                 {
-                                                    Id = (UInt32Value)0U,
+                                                    Id = 0U,
                                                     Name = "New Bitmap Image.jpg"
                                                 },
                                                 new PIC.NonVisualPictureDrawingProperties()
@@ -433,16 +424,16 @@ namespace Datasheet
                                             })
                                 })
                             {
-                                DistanceFromTop = (UInt32Value)0U,
-                                DistanceFromBottom = (UInt32Value)0U,
-                                DistanceFromLeft = (UInt32Value)0U,
-                                DistanceFromRight = (UInt32Value)0U
+                                DistanceFromTop = 0U,
+                                DistanceFromBottom = 0U,
+                                DistanceFromLeft = 0U,
+                                DistanceFromRight = 0U
                             }
                     }
                 );
            
 
-            cell.Append(new OpenXmlElement[] { new Paragraph(new Run(new OpenXmlElement[] { d })) });
+            cell.Append(new Paragraph(new Run(d)));
         }
     }
 }
