@@ -146,7 +146,7 @@ namespace Office.Word.Extensions
         public static WordprocessingDocument FixMerge(this WordprocessingDocument doc)
         {
             doc.FixIds();
-            List<Paragraph> paragraphs = doc.MainDocumentPart.Document.Body.Elements<Paragraph>().Select(p => p).ToList();
+            List<Paragraph> paragraphs = doc.MainDocumentPart.Document.Body.Elements<Paragraph>().ToList();
             paragraphs.RemoveBookmarks()
                         .FixIds();
 
@@ -160,10 +160,10 @@ namespace Office.Word.Extensions
 
             foreach (var header in doc.MainDocumentPart.HeaderParts)
             {
-                var dStyles = header.Header.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.DocProperties>().ToList();
-                foreach (var dStyle in dStyles)
+                var docProperties = header.Header.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.DocProperties>().ToList();
+                foreach (var docProperty in docProperties)
                 {
-                    dStyle.Id = idct;
+                    docProperty.Id = idct;
                     idct++;
                 }
             }
@@ -196,18 +196,18 @@ namespace Office.Word.Extensions
             }
 
             // Footers.
-            foreach (var srcFooterParts in srcPart.FooterParts)
+            foreach (var srcFooterPart in srcPart.FooterParts)
             {
                 var newFooterPart = dstPart.AddNewPart<FooterPart>();
-                newFooterPart.Footer = (Footer)srcFooterParts.Footer.CloneNode(true);
+                newFooterPart.Footer = (Footer)srcFooterPart.Footer.CloneNode(true);
 
-                foreach (var srcImagePart in srcFooterParts.ImageParts)
+                foreach (var srcImagePart in srcFooterPart.ImageParts)
                 {
-                    var next_id = srcFooterParts.GetIdOfPart(srcImagePart);
+                    var next_id = srcFooterPart.GetIdOfPart(srcImagePart);
                     newFooterPart.AddPart(srcImagePart, next_id);
                 }
 
-                var src_id = srcPart.GetIdOfPart(srcFooterParts);
+                var src_id = srcPart.GetIdOfPart(srcFooterPart);
                 var dst_id = dstPart.GetIdOfPart(newFooterPart);
 
                 idMap[src_id] = dst_id;
