@@ -83,7 +83,7 @@ namespace Datasheet
         {
           result.Add(new List<Cell>());
         }
-        IOrderedEnumerable<Point> cellenRows = _cellen.Keys.Select(key => key)
+        IOrderedEnumerable<Point> cellenRows = _cellen.Keys
                                                           .OrderBy(x => x.Y)
                                                           .ThenBy(x => x.X);
         foreach (Point key in cellenRows)
@@ -508,7 +508,7 @@ namespace Datasheet
     /// <returns>Het nr. van de rij na de rij waarin we geschreven hebben</returns>
     public int Schrijf(string kolomnaam, object waarde, CellAttr attr = null)
     {
-      return Schrijf(Rijen.Count, kolomnaam, waarde, attr = attr);
+      return Schrijf(Rijen.Count, kolomnaam, waarde, attr);
     }
     #endregion
 
@@ -531,7 +531,7 @@ namespace Datasheet
       {
         rows.Add(new List<Cell>());
       }
-      IOrderedEnumerable<Point> cellenRows = _cellen.Keys.Select(key => key)
+      IOrderedEnumerable<Point> cellenRows = _cellen.Keys
                                                         .OrderBy(x => x.Y)
                                                         .ThenBy(x => x.X);
       foreach (Point key in cellenRows)
@@ -620,7 +620,7 @@ namespace Datasheet
         cols.Add(new List<Cell>());
       }
 
-      IOrderedEnumerable<Point> cellenCols = _cellen.Keys.Select(key => key)
+      IOrderedEnumerable<Point> cellenCols = _cellen.Keys
                                                         .OrderBy(x => x.X)
                                                         .ThenBy(x => x.Y);
       foreach (Point key in cellenCols)
