@@ -42,16 +42,16 @@ namespace Office.Excel.DatasheetReader
 			var asEditable = false;
 			using (var doc = SpreadsheetDocument.Open(stream, asEditable))
 			{
-				var docmPart = doc.WorkbookPart;
-				var docmWorkbook = docmPart.Workbook;
+				var workbookPart = doc.WorkbookPart;
+				var workbook = workbookPart.Workbook;
 
-                var readSheets = docmWorkbook.Sheets.Cast<Sheet>().ToList();
+                var readSheets = workbook.Sheets.Cast<Sheet>().ToList();
 
 				foreach (var sheet in readSheets)
 				{
 					var nieuwSheet = new Datasheet.Datasheet(sheet.Name.Value);
 
-					var worksheetPart = (WorksheetPart)docmPart.GetPartById(sheet.Id);
+					var worksheetPart = (WorksheetPart)workbookPart.GetPartById(sheet.Id);
 
 					var headers = new List<string>();
 
@@ -68,7 +68,7 @@ namespace Office.Excel.DatasheetReader
 						{
 							var adres = $"{voorletter}{letter}";
 							var adresLijn1 = adres + "1";
-							var header = GetCellValue(docmPart, worksheetPart, adresLijn1);
+							var header = GetCellValue(workbookPart, worksheetPart, adresLijn1);
 							if (string.IsNullOrEmpty(header))
 							{
 								bLeegHeader = true;
@@ -99,7 +99,7 @@ namespace Office.Excel.DatasheetReader
 						{
 							var letter = adresHeader[header];
 							var adres = $"{letter}{nRij}";
-							var value = GetCellValue(docmPart, worksheetPart, adres);
+							var value = GetCellValue(workbookPart, worksheetPart, adres);
 							if (!string.IsNullOrEmpty(value))
 							{
 								gedetecteerd = true;
