@@ -72,5 +72,7 @@ public class ExcelTests
         using var gevuld = new ExcelPackage(new MemoryStream(stream.ToArray()));
         var cellen = gevuld.Workbook.Worksheets["blad"].Cells;
         Assert.Equal(new object[] { "Jan", "", "gewoon" }, new[] { cellen[1, 1].Value, cellen[2, 1].Value, cellen[3, 1].Value });
+        // de reader slaat het grafiekblad ook over
+        Assert.Equal("blad", Assert.Single(new ExcelDatasheetReader().Read(new MemoryStream(stream.ToArray()))).Naam);
     }
 }

@@ -51,7 +51,10 @@ namespace Office.Excel.DatasheetReader
 				{
 					var nieuwSheet = new Datasheet.Datasheet(sheet.Name.Value);
 
-					var worksheetPart = (WorksheetPart)workbookPart.GetPartById(sheet.Id);
+					if (workbookPart.GetPartById(sheet.Id) is not WorksheetPart worksheetPart)
+					{
+						continue;
+					}
 
 					var headers = new List<string>();
 
